@@ -73,7 +73,7 @@ public static class Game
 	public static void Step(bool tap)
 	{
 		Engine.Frame(tap);
-		if (Engine.scene == "Loading" && Engine.sceneFrames % 25 == 0)
+		if (Engine.scene == "Loading" && (Engine.sceneFrames % 25 == 0 || Engine.sceneFrames == 1))
 			Engine.Log($"black overlay alpha {GUI.drawnAlpha:0.00}");
 		if (Engine.scene != "Game" || Engine.sceneFrames == 0)
 			return;

@@ -194,14 +194,9 @@ namespace UnityEngine
 	public static class GUI
 	{
 		public static Color color;
-		/// <summary>The last texture drawn and its alpha.</summary>
-		public static Texture drawn;
+		/// <summary>The alpha that the last texture was drawn with.</summary>
 		public static float drawnAlpha;
-		public static void DrawTexture(Rect position, Texture image)
-		{
-			drawn = image;
-			drawnAlpha = color.a;
-		}
+		public static void DrawTexture(Rect position, Texture image) => drawnAlpha = color.a;
 	}
 
 	/// <summary>
@@ -306,7 +301,7 @@ namespace UnityEngine
 		}
 
 		/// <summary>Calls a script's message, private or not, if it has one.</summary>
-		public static object Send(Component c, string message, params object[] args) =>
+		static object Send(Component c, string message, params object[] args) =>
 			c.GetType().GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.Invoke(c, args);
 
 		static List<MonoBehaviour> Scripts(bool running) =>
