@@ -86,12 +86,15 @@ public static class Game
 		Show("cone", Where("cone"));
 		Show("fuel blink", indicatorFuel.GetComponent<Animator>().enabled ? "on" : "off");
 		Show("cause popup", popUpCausing.activeSelf ? popUpCausing.GetComponent<SpriteRenderer>().sprite.name : "hidden");
-		Show("result popup", !popUp.activeSelf ? "hidden" : popUp.GetComponent<SpriteRenderer>().sprite.name + ": " + string.Join(", ",
-			popUp.transform.children.Where(c => c.gameObject.activeSelf).Select(c => c.gameObject.name + " " + c.GetComponent<TextMesh>().text)));
+		Show("result popup", popUp.activeSelf ? popUp.GetComponent<SpriteRenderer>().sprite.name + ": " + ResultTexts() : "hidden");
 		if (Engine.sceneFrames % 50 == 0)
 			Engine.Log($"status: {PlayerMoving.state}, player {Lane(player.gameObject)} {Percent(player.gameObject):0.00}, fuel bar x {bensinParam.transform.position.x:0.00}, score {points.text}, rivals "
 				+ string.Join(" ", rivals.Select(r => $"{Lane(r.gameObject)} {Percent(r.gameObject):0.00}")));
 	}
+
+	/// <summary>The result popup's texts that are shown.</summary>
+	public static string ResultTexts() => string.Join(", ",
+		popUp.transform.children.Where(c => c.gameObject.activeSelf).Select(c => c.gameObject.name + " " + c.GetComponent<TextMesh>().text));
 
 	static void Show(string what, string value)
 	{

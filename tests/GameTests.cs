@@ -204,7 +204,7 @@ public class GameTests
 		Assert.True(Game.popUp.activeSelf);
 		Assert.False(Game.popUpCausing.activeSelf);
 		Assert.Equal("new record", Sprite(Game.popUp));
-		Assert.Equal("record 3", Texts());
+		Assert.Equal("record 3", Game.ResultTexts());
 		Assert.Equal(3, PlayerPrefs.GetInt("highscore0", 0));
 		Assert.Equal(3, SA_Singleton<GooglePlayManager>.instance.scores["leaderboard0"]);
 		Assert.Equal(1, PlayerPrefs.GetInt("PlayGame", 0));
@@ -215,7 +215,7 @@ public class GameTests
 		Game.Run(new[] { 0.5f, 1 }, () => Game.popUpCausing.activeSelf);
 		Until(Engine.sceneTime + 0.02f, Engine.sceneTime);
 		Assert.Equal("result", Sprite(Game.popUp));
-		Assert.Equal("highscore 3, score 1", Texts());
+		Assert.Equal("highscore 3, score 1", Game.ResultTexts());
 		Assert.Single(Engine.log, l => l.EndsWith("interstitial shown"));
 		Assert.Equal(0, PlayerPrefs.GetInt("PlayGame", -1));
 	}
@@ -263,6 +263,4 @@ public class GameTests
 		Assert.Equal("3", Game.points.text);
 		Assert.Null(GameObject.Find("cone"));
 	}
-
-	static string Texts() => string.Join(", ", Game.popUp.transform.children.Where(c => c.gameObject.activeSelf).Select(c => c.gameObject.name + " " + c.GetComponent<TextMesh>().text));
 }
