@@ -36,12 +36,12 @@ public static class Game
 		Launch(seed, level);
 		while (Engine.scene != "Game")
 			Step(false);
-		foreach (var taps in games)
+		for (int game = 0; game < games.Count; game++)
 		{
 			// "next" stands for the result screen's retry, which has no code here.
-			if (Engine.sceneFrames > 0)
+			if (game > 0)
 				Engine.Load("Game");
-			Run(taps, () => !player.enabled || PlayerMoving.state == "end" && popUpCausing.activeSelf);
+			Run(games[game], () => !player.enabled || PlayerMoving.state == "end" && popUpCausing.activeSelf);
 		}
 	}
 
@@ -85,12 +85,14 @@ public static class Game
 		Show("fuel pickup", Where("bensin"));
 		Show("cone", Where("cone"));
 		Show("fuel blink", indicatorFuel.GetComponent<Animator>().enabled ? "on" : "off");
-		Show("cause popup", popUpCausing.activeSelf ? popUpCausing.GetComponent<SpriteRenderer>().sprite.name : "hidden");
-		Show("result popup", popUp.activeSelf ? popUp.GetComponent<SpriteRenderer>().sprite.name + ": " + ResultTexts() : "hidden");
+		Show("cause popup", popUpCausing.activeSelf ? SpriteName(popUpCausing) : "hidden");
+		Show("result popup", popUp.activeSelf ? SpriteName(popUp) + ": " + ResultTexts() : "hidden");
 		if (Engine.sceneFrames % 50 == 0)
 			Engine.Log($"status: {PlayerMoving.state}, player {Lane(player.gameObject)} {Percent(player.gameObject):0.00}, fuel bar x {bensinParam.transform.position.x:0.00}, score {points.text}, rivals "
 				+ string.Join(" ", rivals.Select(r => $"{Lane(r.gameObject)} {Percent(r.gameObject):0.00}")));
 	}
+
+	public static string SpriteName(GameObject thing) => thing.GetComponent<SpriteRenderer>().sprite.name;
 
 	/// <summary>The result popup's texts that are shown.</summary>
 	public static string ResultTexts() => string.Join(", ",

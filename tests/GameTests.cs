@@ -26,7 +26,6 @@ public class GameTests
 	/// <summary>How far ahead of the player, who drives toward lower percents.</summary>
 	static float Ahead(GameObject thing) => (Percent(Game.player) - Game.Percent(thing) + 1) % 1;
 	static bool Blinking => Game.indicatorFuel.GetComponent<Animator>().enabled;
-	static string Sprite(GameObject g) => g.GetComponent<SpriteRenderer>().sprite.name;
 
 	[Fact]
 	public void RunWaitsInBeginForTheFirstTapWhichKeepsTheLane()
@@ -90,7 +89,7 @@ public class GameTests
 		}
 		Assert.True(Get(Game.player, "kecepatan") >= 0);
 		Until(Engine.sceneTime + 0.6f);
-		Assert.Equal("out of fuel", Sprite(Game.popUpCausing));
+		Assert.Equal("out of fuel", Game.SpriteName(Game.popUpCausing));
 		// The pickup on the other lane was never taken: start-line passes placed no second one.
 		Assert.Single(Engine.objects, o => o.name == "bensin");
 	}
@@ -177,17 +176,17 @@ public class GameTests
 		Play(7);
 		Game.Run(new[] { 0.5f, 1 }, () => PlayerMoving.state == "end");
 		Assert.EndsWith("sound: crash", Engine.log.First(l => l.Contains("sound: crash")));
-		Assert.Equal("crashed car", Sprite(Game.player.gameObject));
-		Assert.Single(Game.rivals, r => Sprite(r.gameObject) == "crashed rival");
+		Assert.Equal("crashed car", Game.SpriteName(Game.player.gameObject));
+		Assert.Single(Game.rivals, r => Game.SpriteName(r.gameObject) == "crashed rival");
 		Assert.False(Game.particle.particleSystem.isPaused);
 		var rivals = Game.rivals.Select(r => r.transform.position).ToArray();
 		Until(Engine.sceneTime + 1);
 		Assert.Equal(rivals, Game.rivals.Select(r => r.transform.position));
-		Assert.Equal("hit a car", Sprite(Game.popUpCausing));
+		Assert.Equal("hit a car", Game.SpriteName(Game.popUpCausing));
 
 		Play(3, 1);
 		Game.Run(new[] { 0.5f }, () => Game.popUpCausing.activeSelf);
-		Assert.Equal("hit a cone", Sprite(Game.popUpCausing));
+		Assert.Equal("hit a cone", Game.SpriteName(Game.popUpCausing));
 	}
 
 	[Fact]
@@ -203,7 +202,7 @@ public class GameTests
 		Until(Engine.sceneTime + 0.02f, Engine.sceneTime);
 		Assert.True(Game.popUp.activeSelf);
 		Assert.False(Game.popUpCausing.activeSelf);
-		Assert.Equal("new record", Sprite(Game.popUp));
+		Assert.Equal("new record", Game.SpriteName(Game.popUp));
 		Assert.Equal("record 3", Game.ResultTexts());
 		Assert.Equal(3, PlayerPrefs.GetInt("highscore0", 0));
 		Assert.Equal(3, SA_Singleton<GooglePlayManager>.instance.scores["leaderboard0"]);
@@ -214,7 +213,7 @@ public class GameTests
 		Engine.Load("Game");
 		Game.Run(new[] { 0.5f, 1 }, () => Game.popUpCausing.activeSelf);
 		Until(Engine.sceneTime + 0.02f, Engine.sceneTime);
-		Assert.Equal("result", Sprite(Game.popUp));
+		Assert.Equal("result", Game.SpriteName(Game.popUp));
 		Assert.Equal("highscore 3, score 1", Game.ResultTexts());
 		Assert.Single(Engine.log, l => l.EndsWith("interstitial shown"));
 		Assert.Equal(0, PlayerPrefs.GetInt("PlayGame", -1));
