@@ -157,8 +157,10 @@ public class EnemyMove : MonoBehaviour {
             
             
             // Distance to the player in the player's frame. On test2 the percent is shifted by
-            // pathDistPercent and wrapped into [0,1] before comparing.
+            // pathDistPercent and wrapped into [0,1] before comparing. The distance is taken the
+            // short way round the loop, so a pass across the 0/1 seam counts too.
             float dir = (pathName == "test1") ? Mathf.Abs(player.getPercent() - pathPercent) : Mathf.Abs(player.getPercent() - (pathPercent+pathDistPercent>=0?(pathPercent+pathDistPercent>1?pathPercent+pathDistPercent-1:pathPercent+pathDistPercent):pathPercent+pathDistPercent+1));
+            dir = (dir > 0.5f) ? 1 - dir : dir;
 
             if (dir > 0.45f && dir < 0.55f && action == -1)
             {
@@ -246,6 +248,7 @@ public class EnemyMove : MonoBehaviour {
             }
                         
             float dir = (pathName == "test1") ? Mathf.Abs(player.getPercent() - pathPercent) : Mathf.Abs(player.getPercent() - (pathPercent + pathDistPercent >= 0 ? (pathPercent + pathDistPercent > 1 ? pathPercent + pathDistPercent - 1 : pathPercent + pathDistPercent) : pathPercent + pathDistPercent + 1));
+            dir = (dir > 0.5f) ? 1 - dir : dir;
 
             if (dir > 0.45f && dir < 0.55f && action == -1)
             {
@@ -298,6 +301,7 @@ public class EnemyMove : MonoBehaviour {
             
 
             float dir = (pathName == "test1") ? Mathf.Abs(player.getPercent() - pathPercent) : Mathf.Abs(player.getPercent() - (pathPercent + pathDistPercent >= 0 ? (pathPercent + pathDistPercent > 1 ? pathPercent + pathDistPercent - 1 : pathPercent + pathDistPercent) : pathPercent + pathDistPercent + 1));
+            dir = (dir > 0.5f) ? 1 - dir : dir;
 
             if (dir > 0.45f && dir < 0.55f && action == -1)
             {

@@ -196,7 +196,7 @@ public class PlayerMoving : MonoBehaviour {
 
 		void OnTriggerEnter2D(Collider2D coll) {
 
-		if(coll.gameObject.name == "enemy" || coll.gameObject.name == "cone"){
+		if((coll.gameObject.name == "enemy" || coll.gameObject.name == "cone") && state != "end"){
 			audio.clip = tabrakanSound;
 			audio.Play();
 			Vector3 pos = transform.position;
@@ -258,7 +258,7 @@ public class PlayerMoving : MonoBehaviour {
 				bensin.name = "bensin";
 			}
 		}else if(coll.gameObject.name == "bensin"){
-			bensinPrefab.audio.Play();
+			audio.PlayOneShot(bensinPrefab.audio.clip);
 			// Refuel adds 0.4 and is clamped to a full tank of 1.
 			bensinValue  += 0.4f;
 			if(bensinValue > 1){

@@ -105,6 +105,7 @@ namespace UnityEngine
 	{
 		public AudioClip clip;
 		public void Play() => Engine.Log("sound: " + (clip == null ? gameObject.name : clip.name));
+		public void PlayOneShot(AudioClip clip) => Engine.Log("sound: " + clip.name);
 	}
 	public class Texture : Object { public Texture(string name) { this.name = name; } }
 	public class Sprite : Object { public Sprite(string name) { this.name = name; } }

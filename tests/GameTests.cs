@@ -88,6 +88,8 @@ public class GameTests
 				Assert.Equal(1 - covered / 3, fuel, 0.003);
 		}
 		Assert.True(Get(Game.player, "kecepatan") >= 0);
+		// A rival that touches the car once the run has ended changes nothing.
+		Game.rivals[0].transform.position = Game.player.transform.position;
 		Until(Engine.sceneTime + 0.6f);
 		Assert.Equal("out of fuel", Game.SpriteName(Game.popUpCausing));
 		// The pickup on the other lane was never taken: start-line passes placed no second one.
