@@ -47,7 +47,7 @@ public class LoadingScene : MonoBehaviour {
             if (alfa <= 0)
                 alfa = 0;
         }
-        else if (timetrans > (2 + 2))
+        else if (timetrans > 4)
         {
             alfa += Time.fixedDeltaTime;
             if (alfa > 1)
