@@ -283,22 +283,21 @@ public class PlayerMoving : MonoBehaviour {
 	}
 
 	void rotating (Vector3 pos1, Vector3 pos2){
-		Vector3 zero = new Vector3(1,0,0);
 		Vector3 posKeBerikutKemarin = pos1 - pos2;
 
-		float cosin = Vector3.Dot(zero, posKeBerikutKemarin);
-		cosin /= zero.magnitude * posKeBerikutKemarin.magnitude;
+		float cosin = Vector3.Dot(Vector3.right, posKeBerikutKemarin);
+		cosin /= Vector3.right.magnitude * posKeBerikutKemarin.magnitude;
 
 		// Acos only gives 0..180 degrees; the sign of y below extends this to a full turn.
 		float putar = Mathf.Acos(cosin);
-		float degreeToRadians = (putar * 180) / Mathf.PI;
+		float degree = (putar * 180) / Mathf.PI;
 		
 		Vector3 putaran = Vector3.zero;
 
 		if(posKeBerikutKemarin.y < 0){
-			putaran.z = -degreeToRadians;
+			putaran.z = -degree;
 		}else{
-			putaran.z = degreeToRadians;
+			putaran.z = degree;
 		}
 		
 		Quaternion qut = transform.rotation;
