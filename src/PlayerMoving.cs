@@ -127,7 +127,7 @@ public class PlayerMoving : MonoBehaviour {
 
 			// Drain is a third of the path fraction covered, so a full tank lasts three laps at
 			// any speed; at the -0.35 cap that is about 8.6 s.
-			bensinValue -=  0.33333334f * -kecepatan * Time.deltaTime;
+			bensinValue -=  1f / 3 * -kecepatan * Time.deltaTime;
 
 			if(bensinValue <= 0){
 
