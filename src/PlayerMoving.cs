@@ -340,7 +340,7 @@ public class PlayerMoving : MonoBehaviour {
 			posChange += 15 * Time.deltaTime;
 
 
-			string pathSepanjangJalan = currentPath == "test1" ? "test2" : "test1";
+			string pathSebelah = currentPath == "test1" ? "test2" : "test1";
 			// Lanes are parameterised differently; test2 at p lines up with test1 at p +
 			// difLuarDalem, which is the offset applied here.
 			float persenPathBintang = persenPathBaru + (currentPath == "test1" ? -difLuarDalem : difLuarDalem);
@@ -353,7 +353,7 @@ public class PlayerMoving : MonoBehaviour {
 			if(posChange >= 1){
 				Vector3 posisiKemarin = iTween.PointOnPath(iTweenPath.GetPath(currentPath), persenPath);
 				Vector3 posisibaruKemarin = iTween.PointOnPath(iTweenPath.GetPath(currentPath), persenPathBaru);						
-				currentPath = pathSepanjangJalan;
+				currentPath = pathSebelah;
 				
 				persenPath = persenPathBintang;
 				posisiBaru = iTween.PointOnPath(iTweenPath.GetPath(currentPath), persenPath);
@@ -362,7 +362,7 @@ public class PlayerMoving : MonoBehaviour {
 				
 				change = false;
 			}else{
-				Vector3 posisiPathSebelah = iTween.PointOnPath(iTweenPath.GetPath(pathSepanjangJalan), persenPathBintang);
+				Vector3 posisiPathSebelah = iTween.PointOnPath(iTweenPath.GetPath(pathSebelah), persenPathBintang);
 				Vector3 posisiKemaren = iTween.PointOnPath(iTweenPath.GetPath(currentPath), persenPathBaru);	
 				Vector3 posisiSeharusnya = iTween.PointOnPath(iTweenPath.GetPath(currentPath), persenPath);	
 				
