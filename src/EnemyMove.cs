@@ -343,7 +343,7 @@ public class EnemyMove : MonoBehaviour {
         if (direction.y < 0)
             angles.z = -degree;
         else
-            angles.z = (degree);
+            angles.z = degree;
 
         Quaternion q = transform.rotation;
         q.eulerAngles = angles;
@@ -378,26 +378,23 @@ public class EnemyMove : MonoBehaviour {
                     {
                         if (pathName == prevEnemy.pathName)
                         {
-                            int[] temp = { 0, 1, 3 };
-                            choices = temp;
+                            choices = new int[] { 0, 1, 3 };
                         }
                         else
                         {
-                            int[] temp = { 0, 1 };
-                            choices = temp;
+                            choices = new int[] { 0, 1 };
                         }
                     }
                     else
                     {
-                        int[] temp = { 0, 1, 2 };
-                        choices = temp;
+                        choices = new int[] { 0, 1, 2 };
                     }
                     action = choices[Random.Range(0, choices.Length)];
                 }
 
                 // Records where the lane change starts so its progress can be measured.
                 if (action == 1)
-                    percentBoundChangePath = (pathPercent);
+                    percentBoundChangePath = pathPercent;
                 else if (action == 2)
                     separation = true;
 
@@ -424,26 +421,22 @@ public class EnemyMove : MonoBehaviour {
                     {
                         if (pathName == nextEnemy.pathName)
                         {
-                            int[] temp = { 0, 1, 2 };
-                            choices = temp;
+                            choices = new int[] { 0, 1, 2 };
                         }
                         else
                         {
-                            int[] temp = { 0, 1 };
-                            choices = temp;
+                            choices = new int[] { 0, 1 };
                         }
                     }
                     else
                     {
                         if (nextEnemy.actionChoosen == 0)
                         {
-                            int[] temp={3,nextEnemy.actionChoosen};
-                            choices = temp;
+                            choices = new int[] { 3, nextEnemy.actionChoosen };
                         }
                         else
                         {
-                            int[] temp = { nextEnemy.actionChoosen };
-                            choices = temp;
+                            choices = new int[] { nextEnemy.actionChoosen };
                         }
                     }
                     action = choices[Random.Range(0, choices.Length)];
@@ -455,7 +448,7 @@ public class EnemyMove : MonoBehaviour {
                     // progress stays clamped at 0 until it reaches that point, so both cars swap
                     // lanes at the same spot.
                     if (separation)
-                        percentBoundChangePath = (pathPercent);
+                        percentBoundChangePath = pathPercent;
                     else
                         percentBoundChangePath = nextEnemy.pathPercent;
                     
