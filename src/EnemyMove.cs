@@ -328,14 +328,13 @@ public class EnemyMove : MonoBehaviour {
         // Keeps the car's own depth, since path points carry the path's z.
         nextPos.z = transform.position.z;
 
-        Vector3 VectorRight = new Vector3(1, 0, 0);
         Vector3 direction = nextPos - transform.position;
 
         // acos of the cosine to +x gives 0..180 degrees. The sign of direction.y extends this to a
         // full heading.
-        float temp = Vector3.Dot(VectorRight, direction);
-        temp /= VectorRight.magnitude * direction.magnitude;
-        float hasil = Mathf.Acos(temp);
+        float cosine = Vector3.Dot(Vector3.right, direction);
+        cosine /= Vector3.right.magnitude * direction.magnitude;
+        float hasil = Mathf.Acos(cosine);
 
         float degree = hasil * 180 / Mathf.PI;
 
